@@ -586,9 +586,14 @@ public class GameControl : MonoBehaviour
 		GUI.DrawTexture (new Rect (0, 0, 1280, 800), BlackGround);
 		GUI.DrawTexture (new Rect (difX - 932/2, difY- 590/2, 932, 590), BackGround);
 
+		if(!_newRercord) DrawDialog3();
+		else if(_evritroBehaviourManager.PromoVersion) DrawDialogPromo();
+		else if(ManagerHelper.VelvetraID.CurrentUser != null) DrawDialog2();
+		else DrawDialog1();
+
 		if (GUI.Button (new Rect(difX + 20, difY + 240, 357, 84), "JOGAR DE NOVO")) 
 		{			
-			string aux = SwitchScreenResolution.GetAspect () == ScreenAspects.Ratio4by3 ? "GameScene" : "GameSceneFull";
+			string aux = SwitchScreenResolution.GetAspect () == SwitchScreenResolution.Aspects.FullScreen ? "GameScene" : "GameSceneFull";
 			Application.LoadLevel ( aux );
 		}
 	}

@@ -1,5 +1,5 @@
 using Velvetra.Device.Engine.Facebook;
-using Velvetra.Device.Engine.ManagerHelper;
+using static Velvetra.Device.Engine.ManagerHelper;
 using Velvetra.Device.Engine.Services;
 using UnityEngine;
 

@@ -4,7 +4,7 @@ namespace Velvetra.Game.Engine.Unity.Plugin
     using Velvetra.Device.Engine.IO;
     using Velvetra.Device.Engine.Services;
     using Velvetra.Game.Engine.Unity.Plugin.BaseFreamework;
-    using Velvetra.Game.SuperPenaltyScore;
+    using VelvetraScoreManager = Velvetra.Game.SuperPenaltyScore.VelvetraScoreManager;
     using System;
     using System.Collections.Generic;
     using System.IO;
