@@ -38,7 +38,7 @@ public static class Scenes
 
         var keeper = Obj("Keeper", -7.7f, -2.5f);
         keeper.tag = "Player";
-        var startPos = Obj("StartPos", -7.7f, -2.5f, keeper);
+        var startPos = Obj("StartPos", -7.7f, -2.5f);
         var groundCheck = Obj("GroundCheck", -7.7f, -3.4f, keeper);
         var playerCenter = Obj("PlayerCenter", -7.7f, -2.5f, keeper);
         var keeperAnimator = Anim(keeper, "Idle", ("Idle", "Idle", "", 0f), ("CorrectLeft", "RunLeft", "", .5f), ("CorrectRight", "RunRight", "", .5f));
