@@ -69,8 +69,6 @@ public static class Scenes
         net.AddComponent<Rede>();
         var uhh = Obj("Uhh", -7.7f, 0.5f, null, 1);
         Box(uhh, 10, 1).isTrigger = true;
-        uhh.AddComponent<AudioSource>();
-        uhh.AddComponent<SoundUhh>()._UhhSound = Clip("uhh");
 
         var crowd = Obj("Crowd", -7.7f, 3.5f);
         crowd.tag = "PlaquesControl";
@@ -151,6 +149,7 @@ public static class Scenes
         prefab.AddComponent<Rigidbody>();
         Box(prefab, .5f, .5f);
         prefab.AddComponent<AudioSource>();
+        prefab.AddComponent<SoundUhh>()._UhhSound = Clip("uhh");
         Show(prefab, name.ToLowerInvariant(), 50, 50);
         var thrown = prefab.AddComponent<ThrownObject>();
         thrown.Speed = 50;

@@ -73,7 +73,7 @@ public class MatchTests
     public void Job06_Shots_NearMissPlaysUhh()
     {
         var play = new Play().Match().Run("hit Ball(Clone) Uhh");
-        Assert.True(play.Printed("[audio] Uhh plays uhh"));
+        Assert.True(play.Printed("[audio] Ball(Clone) plays uhh"));
     }
 
     [Fact]
