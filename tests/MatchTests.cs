@@ -50,10 +50,10 @@ public class MatchTests
         Assert.Null(Slot(play, "Goal2"));
 
         play.Run("wait 3");
-        Shot(play, "Net", 3);
+        play.Shot("Net", 3);
         Assert.NotNull(Slot(play, "Goal2"));
         Assert.Null(Slot(play, "Goal3"));
-        Shot(play, "Net", 4);
+        play.Shot("Net", 4);
         Assert.NotNull(Slot(play, "Goal3"));
         Assert.True(play.Drew("Total de Defesas"));
         Assert.True(play.Printed("[audio] AudioController plays game_over (loop)"));
@@ -109,10 +109,10 @@ public class MatchTests
     public void Job09_Pause_ButtonPausesDespausarResumes()
     {
         var play = new Play().Match();
-        Press(play, "pause_button");
+        play.Press("pause_button");
         Assert.Equal(0.001f, Time.timeScale);
         Assert.True(play.Drew("DESPAUSAR"));
-        Press(play, "DESPAUSAR");
+        play.Press("DESPAUSAR");
         Assert.Equal(1f, Time.timeScale);
         int thrown = Manager(play).LaunchedBall;
         play.Run("wait 1.1");
@@ -123,11 +123,11 @@ public class MatchTests
     public void Job10_GameOver_NewRecordKeptAndAskedToBeSent_PlayAgain()
     {
         var play = new Play().Match().Run("hit Ball(Clone) Keeper", "wait 10");
-        ThreeGoals(play);
+        play.GameOver();
         Assert.Equal("1", Pref(play, "BestScore"));
         Assert.True(play.Drew("1"));
         Assert.True(play.Drew("Parabéns! Envie seu recorde para o ranking"));
-        Press(play, "JOGAR DE NOVO");
+        play.Press("JOGAR DE NOVO");
         Assert.Equal("GameSceneFull", Engine.SceneName);
     }
 
@@ -184,12 +184,12 @@ public class MatchTests
     public void Combo_SavesCountAndGoalResets()
     {
         var play = new Play().Match();
-        Shot(play, "Keeper", 10);
-        Shot(play, "Keeper", 0.1f);
+        play.Shot("Keeper", 10);
+        play.Shot("Keeper", 0.1f);
         Assert.Equal(2, Manager(play)._comboCount);
         Assert.Equal(3, Manager(play)._defenses);
         play.Run("wait 10");
-        Shot(play, "Net", 0.1f);
+        play.Shot("Net", 0.1f);
         Assert.Equal(0, Manager(play)._comboCount);
         Assert.Equal(1, Manager(play)._defenses);
     }
@@ -198,7 +198,7 @@ public class MatchTests
     public void ScoreBoard_ShowsThreeDigits()
     {
         var play = Fast(new Play(), 1f, 0f, 0.1f);
-        for (int i = 0; i < 12; i++) Shot(play, "Keeper", 1);
+        for (int i = 0; i < 12; i++) play.Shot("Keeper", 1);
         Assert.Equal(new[] { "0", "1", "2" }, new[] { "Thousand", "Hundred", "Dozen" }.Select(n => Slot(play, n)));
     }
 
@@ -217,7 +217,7 @@ public class MatchTests
     public void Keeper_ClickOnPauseButtonDoesNotDive()
     {
         var play = new Play().Match();
-        Press(play, "pause_button");
+        play.Press("pause_button");
         Assert.Equal("Idle", play.Get<Animator>("Keeper").State);
         Assert.False(play.Printed("[audio] Keeper plays jump"));
     }
@@ -250,7 +250,7 @@ public class MatchTests
     public void Pause_MenuGoesToMenuScene()
     {
         var play = new Play().Match().Run("key Escape");
-        Press(play, "MENU");
+        play.Press("MENU");
         Assert.Equal("MenuScene", Engine.SceneName);
     }
 
@@ -258,11 +258,11 @@ public class MatchTests
     public void Sound_SomMutesAndUnmutesEverySourceAndSaves()
     {
         var play = new Play().Match().Run("key Escape");
-        Press(play, "SOM:   ON");
+        play.Press("SOM:   ON");
         Assert.Equal("OFF", Pref(play, "Sound"));
         Assert.All(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => Assert.True(s.mute, s.name));
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => s.name == "AudioController" && s.loop);
-        Press(play, "SOM:   OFF");
+        play.Press("SOM:   OFF");
         Assert.Equal("ON", Pref(play, "Sound"));
         Assert.All(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => Assert.False(s.mute, s.name));
     }
@@ -271,7 +271,7 @@ public class MatchTests
     public void Sound_NewMatchWithSoundOffStartsMuted()
     {
         var first = new Play().Match().Run("key Escape");
-        Press(first, "SOM:   ON");
+        first.Press("SOM:   ON");
         var play = new Play(first.Data).Match();
         Assert.All(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => Assert.True(s.mute, s.name));
         Assert.True(play.Printed("[audio] AudioController plays kick (muted)"));
@@ -281,9 +281,9 @@ public class MatchTests
     public void GameOver_LaterMatchWithFewerSavesIsNoRecord()
     {
         var play = new Play().Match().Run("hit Ball(Clone) Keeper", "wait 10");
-        ThreeGoals(play);
-        Press(play, "JOGAR DE NOVO").Run("wait 6.2");
-        ThreeGoals(play);
+        play.GameOver();
+        play.Press("JOGAR DE NOVO").Run("wait 6.2");
+        play.GameOver();
         Assert.Equal("1", Pref(play, "BestScore"));
         Assert.True(play.Drew("0"));
         Assert.True(play.Drew("Total de Defesas"));
@@ -296,7 +296,7 @@ public class MatchTests
         var play = new Play();
         play.Get<EvritroMonoBehaviour>("Velvetra").PromoVersion = true;
         play.Match().Run("hit Ball(Clone) Keeper", "wait 10");
-        ThreeGoals(play);
+        play.GameOver();
         Assert.True(play.Drew("Parabéns! Esse é um novo recorde!"));
         Assert.True(play.Printed("Submit score"));
         Assert.True(File.Exists(Path.Combine(play.Data, "Localscore.evritro")));
@@ -306,8 +306,8 @@ public class MatchTests
     public void GameOver_PlayAgainOn4By3ReloadsGameScene()
     {
         var play = new Play().Run("screen 1024 768").Match();
-        ThreeGoals(play);
-        Press(play, "JOGAR DE NOVO");
+        play.GameOver();
+        play.Press("JOGAR DE NOVO");
         Assert.Equal("GameScene", Engine.SceneName);
     }
 
@@ -322,22 +322,6 @@ public class MatchTests
         control.GrowTime = grow;
         control.MinValue = min;
         return play.Run("wait 2.1", "hit Keeper TutorialBall", then);
-    }
-
-    /// <summary>The newest thrown object (ball or chicken) meets the target, then the given wait.</summary>
-    static Play Shot(Play play, string target, float wait)
-    {
-        string thrown = Engine.Objects.Last(o => o.name == "Ball(Clone)" || o.name == "Chicken(Clone)").name;
-        return play.Run($"hit {thrown} {target}", FormattableString.Invariant($"wait {wait}"));
-    }
-
-    static Play ThreeGoals(Play play) => Shot(Shot(Shot(play, "Net", 3), "Net", 3), "Net", 4);
-
-    /// <summary>Clicks the middle of what the GUI drew last frame with that text or texture.</summary>
-    static Play Press(Play play, string label)
-    {
-        var r = Engine.Drawn.Last(i => i.Text == label || i.Texture == label).Rect;
-        return play.Run(FormattableString.Invariant($"click {r.x + r.width / 2} {r.y + r.height / 2}"));
     }
 
     static GameManager Manager(Play play) => play.Get<GameManager>("GameManager");

@@ -57,21 +57,35 @@ public class Play
         return Run("wait 4.2");
     }
 
-    /// <summary>The newest thrown object enters the net; the goal animation plays and the next one is thrown.</summary>
-    public Play Goal(string thrown = "Ball(Clone)")
+    /// <summary>The newest thrown object (ball or chicken) meets the target, then the given wait.</summary>
+    public Play Shot(string target, float wait)
     {
-        return Run("hit " + thrown + " Net", "wait 3");
+        string thrown = Engine.Objects.Last(o => o.name == "Ball(Clone)" || o.name == "Chicken(Clone)").name;
+        return Run("hit " + thrown + " " + target, FormattableString.Invariant($"wait {wait}"));
     }
 
-    /// <summary>The newest thrown object touches the keeper; the next one comes after the shot delay.</summary>
+    /// <summary>A goal: the goal animation plays and the next one is thrown.</summary>
+    public Play Goal()
+    {
+        return Shot("Net", 3);
+    }
+
+    /// <summary>A save: the next one comes after the shot delay.</summary>
     public Play Save()
     {
-        return Run("hit Ball(Clone) Keeper", "wait 10");
+        return Shot("Keeper", 10);
     }
 
     /// <summary>Three goals, then the camera rises and the game-over screen shows.</summary>
     public Play GameOver()
     {
-        return Goal().Goal().Run("hit Ball(Clone) Net", "wait 4");
+        return Goal().Goal().Shot("Net", 4);
+    }
+
+    /// <summary>Clicks the middle of what the GUI drew last frame with that text or texture, as a user clicks what `look` shows.</summary>
+    public Play Press(string label)
+    {
+        Rect r = Engine.Drawn.Last(i => i.Text == label || i.Texture == label).Rect;
+        return Run(FormattableString.Invariant($"click {r.x + r.width / 2} {r.y + r.height / 2}"));
     }
 }

@@ -17,7 +17,6 @@ public class ScreenTests
     /// <summary>A first launch, one save and three goals: the game-over dialog for a new record, nobody signed in.</summary>
     static Play Record(string localScores = null)
     {
-        UnityEngine.Random.seed = 3; // no chicken among the first shots, so "Ball(Clone)" is always the newest
         var play = new Play();
         if (localScores != null) SaveLocal(play, localScores);
         return play.Match().Save().GameOver();
@@ -35,13 +34,6 @@ public class ScreenTests
         ManagerHelper.VelvetraScore.OnRetrieveScoreCompleted += (sender, e) => items = e.Items;
         ManagerHelper.VelvetraScore.RetrieveScoreAsync(new RetrieveScoreRequest());
         return items;
-    }
-
-    /// <summary>Clicks the middle of the last drawn thing with that texture, as a user clicks what `look` shows.</summary>
-    static Play ClickOn(Play play, string texture)
-    {
-        Rect r = Engine.Drawn.Last(d => d.Texture == texture).Rect;
-        return play.Run(FormattableString.Invariant($"click {r.x + r.width / 2} {r.y + r.height / 2}"));
     }
 
     /// <summary>The drawn labels grouped by row (same y), texts joined in drawing order.</summary>
@@ -84,10 +76,10 @@ public class ScreenTests
         var panel = play.Find("LoginManager(Clone)");
         VelvetraLoginArgs raised = null;
         panel.GetComponent<VelvetraLoginManager>().OnLoginCompleted += a => raised = a;
-        ClickOn(play, "login_close").Run("wait 1");
+        play.Press("login_close").Run("wait 1");
         Assert.Null(raised);
         Assert.True(play.Drew("Aguardando autenticação"));
-        ClickOn(play, "cancel_login");
+        play.Press("cancel_login");
         Assert.False(raised.UserLogged);
         Assert.True(panel == null);
         Assert.False(play.Drew("Aguardando autenticação"));
@@ -104,7 +96,7 @@ public class ScreenTests
         panel.GetComponent<VelvetraLoginManager>().OnLoginCompleted += a => raised = a;
         play.Run("wait 1");
         float open = Engine.Drawn.Single(d => d.Texture == "login_container").Rect.y;
-        ClickOn(play, "login_close");
+        play.Press("login_close");
         Assert.Null(raised);
         Assert.True(Engine.Drawn.Single(d => d.Texture == "login_container").Rect.y < open);
         play.Run("wait 1");
@@ -124,15 +116,15 @@ public class ScreenTests
         Assert.Equal(new[] { "1. ana 30 pts.", "2. bia 20 pts.", "3 ---" }, Rows().Take(3));
         Assert.Equal(10, Rows().Count);
 
-        ClickOn(play, "local");
+        play.Press("local");
         Assert.Equal(new[] { "1.  77 pts.", "2 ---" }, Rows().Take(2));
         Assert.Equal(10, Rows().Count);
-        ClickOn(play, "global");
+        play.Press("global");
         Assert.Equal("1. ana 30 pts.", Rows()[0]);
 
         play.Run("key Escape");
         Assert.Equal("MenuScene", Engine.SceneName);
-        ClickOn(play.Run("load Ranking"), "score_close");
+        play.Run("load Ranking").Press("score_close");
         Assert.Equal("MenuScene", Engine.SceneName);
     }
 
@@ -141,12 +133,12 @@ public class ScreenTests
     {
         var play = new Play().Run("wait 2.1");
         SaveLocal(play, ",5;,12;,7;");
-        ClickOn(play.Run("load Ranking"), "local");
+        play.Run("load Ranking").Press("local");
         var expected = new[] { "1.  12 pts.", "2.  7 pts.", "3.  5 pts." }.Concat(Enumerable.Range(4, 7).Select(i => i + " ---"));
         Assert.Equal(expected, Rows());
 
         SaveLocal(play, string.Concat(Enumerable.Range(1, 12).Select(i => "," + i + ";")));
-        ClickOn(play.Run("load Ranking"), "local");
+        play.Run("load Ranking").Press("local");
         Assert.Equal(12, Rows().Count);
         Assert.DoesNotContain(Rows(), row => row.Contains("---"));
     }
