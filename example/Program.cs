@@ -6,10 +6,9 @@ for (int i = 0; i + 1 < args.Length; i++)
 {
     if (args[i] == "--data") data = args[i + 1];
 }
-if (string.IsNullOrEmpty(data)) data = Environment.GetEnvironmentVariable("SUPERPENALTY_DATA");
 if (string.IsNullOrEmpty(data)) data = Path.Combine(Directory.GetCurrentDirectory(), "data");
 
-Console.WriteLine($"Super Penalty host, data folder {data}: type help for commands");
+Console.WriteLine($"Goalkeeper game host, data folder {data}: type help for commands");
 var host = new Host(data);
 string line;
 while (!host.Quit && (line = Console.ReadLine()) != null)

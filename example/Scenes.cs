@@ -22,7 +22,6 @@ public static class Scenes
     {
         var velvetra = MainCamera(0, 0, "Velvetra").gameObject;
         var evritro = velvetra.AddComponent<EvritroMonoBehaviour>();
-        evritro.ProducKey = "SUPER-PENALTY";
         evritro.PromoVersion = false;
         var intro = velvetra.AddComponent<VelvetraIntroScene>();
         intro.Splash = Tex("splash", 512, 256);

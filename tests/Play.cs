@@ -18,7 +18,7 @@ public class Play
 
     public Play(string data = null)
     {
-        Data = data ?? Path.Combine(Path.GetTempPath(), "superpenalty-tests", Guid.NewGuid().ToString("N"));
+        Data = data ?? Path.Combine(Path.GetTempPath(), "goalkeeper-tests", Guid.NewGuid().ToString("N"));
         Engine.Log = Log.Add;
         Host = new Host(Data);
     }

@@ -44,7 +44,7 @@ public class StartTests
         Assert.Equal(("2", "2"), (two["USES"], two["TOTALUSES"]));
         Assert.True(Guid.TryParse(one["DEVICEGUID"], out _));
         Assert.Equal(one["DEVICEGUID"], two["DEVICEGUID"]);
-        Assert.True(second.Printed("[usage] product SUPER-PENALTY version 1.0.0.0"));
+        Assert.True(second.Printed("[usage] product YOUR-PRODUCT-KEY version 1.0.0.0"));
     }
 
     [Fact]
