@@ -81,6 +81,7 @@ public class GameControl : MonoBehaviour
 	int _chickenChance;
 
 	bool _submitScore;
+	GameState _pausedState;
 
 	private GameObject _tutorialElement;
 	private GameObject _tutorialCamera;
@@ -289,14 +290,15 @@ public class GameControl : MonoBehaviour
 	{
 		if(Input.GetKeyDown(KeyCode.Escape))
 		{
-			// Escape while paused resumes play right away instead of going through the Unpause
-			// state.
+			// Escape while paused resumes right away instead of going through the Unpause
+			// state; either way the paused state comes back.
 			if(gameState == GameState.Pause)
 			{
 				Unpause();
 			}
 			else
 			{
+				_pausedState = gameState;
 				gameState = GameState.Pause;
 			}
 		}
@@ -416,6 +418,8 @@ public class GameControl : MonoBehaviour
 
 		if(!_goalAnimation.GetCurrentAnimatorStateInfo(0).IsName("PlacarAnimation") && _GoalanimationRunning)
 		{
+			// The shot still pending from before the goal is dropped, as the new chain starts here.
+			CancelInvoke ();
 			_justOneAnimation = false;
 			_canShoot = true;
 			_backTime = 0;
@@ -428,7 +432,7 @@ public class GameControl : MonoBehaviour
 	{
 		_canShoot = true;
 		Time.timeScale = 1;
-		gameState = GameState.Running;
+		gameState = _pausedState;
 	}
 
 	private void Shoot()
@@ -515,8 +519,8 @@ public class GameControl : MonoBehaviour
 		Rect _rectPause = new Rect (SpritesToChangeGoal[0].transform.position.x + 15, SpritesToChangeGoal[0].transform.position.y + 80, 67, 67);
 
 		// GUI space has its y axis flipped relative to Input.mousePosition, hence the
-		// Screen.height subtraction.
-		if (_rectPause.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y)))
+		// Screen.height subtraction, and is scaled to the screen, hence the division.
+		if (_rectPause.Contains(new Vector2(Input.mousePosition.x / _scaleX, (Screen.height - Input.mousePosition.y) / _scaleY)))
 		{
 			mouseOnPause = true;
 		}
@@ -527,6 +531,7 @@ public class GameControl : MonoBehaviour
 
 		if (GUI.Button (_rectPause, ButtonPause, new GUIStyle())) 
 		{
+			_pausedState = gameState;
 			gameState = GameState.Pause;
 		}
 	}
@@ -653,12 +658,12 @@ public class GameControl : MonoBehaviour
 				_loginManager.GetComponent<VelvetraLoginManager>().LoginWithFacebook();
 
 				// Each click adds one more handler, so repeated clicks submit the score repeatedly
-				// on one login.
+				// when a login fails. A login that succeeds leaves it to DrawDialog2.
 				_loginManager.GetComponent<VelvetraLoginManager>().OnLoginCompleted += delegate(VelvetraLoginArgs e) {
 					
 					var sa = new VelvetraScoreManager();
 					
-					sa.SubmitScore(_gameManager.Defenses);
+					if(!e.UserLogged) sa.SubmitScore(_gameManager.Defenses);
 				};
 			}
 		}
@@ -669,7 +674,7 @@ public class GameControl : MonoBehaviour
 
 				var sa = new VelvetraScoreManager();
 
-				sa.SubmitScore(_gameManager.Defenses);
+				if(!e.UserLogged) sa.SubmitScore(_gameManager.Defenses);
 
 				if(String.IsNullOrEmpty(e.Message))
 				{

@@ -39,7 +39,7 @@ public class GameScene : MonoBehaviour {
             // The depth makes the converted point lie on this object's plane.
             pos.z = transform.position.z - Camera.main.transform.position.z;
             pos = Camera.main.ScreenToWorldPoint(pos);
-            journeyLength = Vector3.Distance(backGround.transform.position, pos);
+            journeyLength = Vector3.Distance(_backGroundPosition, pos);
             startTime = Time.time;
         }
 

@@ -34,7 +34,7 @@ public class MessageBoxcamera : MonoBehaviour
 		_confirmButton.OnClick += _confirmButton_OnClick;
 		_sprites.Add (_confirmButton);
 		
-		_cancelButton = new SimpleSprite ("MessageBox/confirm" );
+		_cancelButton = new SimpleSprite ("MessageBox/cancel" );
 		_cancelButton.Position = new Vector2 (_background.Position.x + _background.Width / 2 + 10f, _background.Position.y + _background.Height - _cancelButton.Height - 10f);
 		_cancelButton.OnClick += _cancelButton_OnClick;
 		_sprites.Add (_cancelButton);

@@ -61,8 +61,8 @@ public class PlayerTouch : PlayerBase
                                             }
 
                                             // Ended is handled only if all the state checks still
-                                            // pass in that frame. Otherwise the stored start
-                                            // remains for a later Ended.
+                                            // pass in that frame. Otherwise the swipe is dropped
+                                            // below.
                                             if (_canFinnishTouch && touch.phase == TouchPhase.Ended)
                                             {
                                                 audio.PlayOneShot(soundJump);
@@ -77,10 +77,11 @@ public class PlayerTouch : PlayerBase
 
                                                 direction = direction.normalized;
 
-                                                float time = Time.deltaTime;
+                                                float time = Time.fixedDeltaTime;
 
-                                                // Scaled by deltaTime as in the mouse player, so
-                                                // launch speed depends on frame time.
+                                                // Scaled by the fixed physics step as in the mouse
+                                                // player, so launch speed is the same at any frame
+                                                // rate.
                                                 rigidbody.velocity = new Vector3(direction.x * speed * time, direction.y * speed * time, 0);
 
                                                 _canFinnishTouch = false;
@@ -93,6 +94,13 @@ public class PlayerTouch : PlayerBase
                         }
                     }
 
+            }
+
+            // A swipe that ends or is cancelled where it can't launch is dropped with its start.
+            TouchPhase phase = Input.GetTouch(0).phase;
+            if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled)
+            {
+                _canFinnishTouch = false;
             }
         }
 

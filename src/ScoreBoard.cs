@@ -17,8 +17,8 @@ public class ScoreBoard : MonoBehaviour
     public void UpdateScore(int score)
     {
         // Padded to three digits, so 7 becomes "007". Numbers must hold ten sprites for 0–9, in
-        // order. Only the first three characters are shown.
-        var text = score.ToString().PadLeft(3, '0');
+        // order. The board holds three digits, so scores above 999 show 999.
+        var text = Math.Min(score, 999).ToString().PadLeft(3, '0');
         Thousand.sprite = Numbers[Int32.Parse(text[0].ToString())];
         Hundred.sprite = Numbers[Int32.Parse(text[1].ToString())];
         Dozen.sprite = Numbers[Int32.Parse(text[2].ToString())];

@@ -202,6 +202,7 @@ public class VelvetraLoginManager : MonoBehaviour
         _loading.Visible = true;
         _hideLogin = false;
         _facebookLoginRequest = true;
+        ManagerHelper.Hardware.OnLoginWithBrokerCompleted -= new LoginWithBrokerCompleted(Hardware_OnLoginWithBrokerCompleted);
         ManagerHelper.Hardware.OnLoginWithBrokerCompleted += new LoginWithBrokerCompleted(Hardware_OnLoginWithBrokerCompleted);
         ManagerHelper.Hardware.LoginWithBroker(_providers[0]);
     }
@@ -214,6 +215,7 @@ public class VelvetraLoginManager : MonoBehaviour
     /// </summary>
     void sprite_OnClick()
     {
+        ManagerHelper.Hardware.OnLoginWithBrokerCompleted -= new LoginWithBrokerCompleted(Hardware_OnLoginWithBrokerCompleted);
         ManagerHelper.Hardware.OnLoginWithBrokerCompleted += new LoginWithBrokerCompleted(Hardware_OnLoginWithBrokerCompleted);
         ManagerHelper.Hardware.LoginWithBroker(_providers[0]);
     }
@@ -225,10 +227,11 @@ public class VelvetraLoginManager : MonoBehaviour
 
     /// <summary>
     /// Only a successful native login goes on to server authentication; otherwise nothing changes
-    /// here and the overlay stays up.
+    /// here and the overlay stays up. Either way this handler is removed, as it serves one login.
     /// </summary>
     void Hardware_OnLoginWithBrokerCompleted(object sender, NativeLoginCompletedArgs e)
     {
+        ManagerHelper.Hardware.OnLoginWithBrokerCompleted -= new LoginWithBrokerCompleted(Hardware_OnLoginWithBrokerCompleted);
         if (e.LoginOK)
         {
             ManagerHelper.VelvetraID.OnAuthenticateEmailCompleted += new VelvetraIDManager.AuthenticateEmailCompleted(VelvetraID_OnAuthenticateEmailCompleted);
@@ -241,6 +244,8 @@ public class VelvetraLoginManager : MonoBehaviour
 
     void VelvetraID_OnAuthenticateError(object sender, AuthenticateEmailResponseArgs e)
     {
+        ManagerHelper.VelvetraID.OnAuthenticateEmailCompleted -= new VelvetraIDManager.AuthenticateEmailCompleted(VelvetraID_OnAuthenticateEmailCompleted);
+        ManagerHelper.VelvetraID.OnAuthenticateError -= new VelvetraIDManager.AuthenticateError(VelvetraID_OnAuthenticateError);
         UnityEngine.Debug.Log("Login nao foi relaize por " + e.Message);
     }
 
@@ -295,13 +300,27 @@ public class VelvetraLoginManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The success flag is not read: polling stops and all drawing is hidden either way, but
-    /// _closeMenu is not set and the object is not destroyed here.
+    /// Polling stops and all drawing is hidden either way; the panel then closes, raising
+    /// OnLoginCompleted with the result, and is destroyed.
     /// </summary>
     void HandleOnEvritroAuthCompleted(bool sucess)
     {
         _requestAuth = false;
         _hideLogin = true;
+        _loginArgs.UserLogged = sucess;
+        _closeMenu = true;
+    }
+
+    /// <summary>
+    /// However the panel goes (closed, cancelled or with its scene), the shared managers stop
+    /// calling it.
+    /// </summary>
+    private void OnDestroy()
+    {
+        if (ManagerHelper.Hardware != null)
+            ManagerHelper.Hardware.OnLoginWithBrokerCompleted -= new LoginWithBrokerCompleted(Hardware_OnLoginWithBrokerCompleted);
+        ManagerHelper.VelvetraID.OnAuthenticateEmailCompleted -= new VelvetraIDManager.AuthenticateEmailCompleted(VelvetraID_OnAuthenticateEmailCompleted);
+        ManagerHelper.VelvetraID.OnAuthenticateError -= new VelvetraIDManager.AuthenticateError(VelvetraID_OnAuthenticateError);
     }
 
     private void Update()

@@ -22,12 +22,13 @@ public class testepulo : MonoBehaviour {
 		_grounded = Physics.Raycast(groundCheck.position, -Vector3.up, 0.5f);
 		anim.SetBool("Grounded",  _grounded);
 
-		// Button 0 pushes up-left and button 1 up-right, and both can fire in the same frame.
-		if (Input.GetMouseButtonDown (0)) {
+		// Button 0 pushes up-left and button 1 up-right, only while grounded, and both can fire
+		// in the same frame.
+		if (_grounded && Input.GetMouseButtonDown (0)) {
 						anim.SetTrigger ("JumpLeft");
 			rigidbody.AddForce(new Vector3(-200f,400,0));
 				}
-		if (Input.GetMouseButtonDown (1)) {
+		if (_grounded && Input.GetMouseButtonDown (1)) {
 						anim.SetTrigger ("JumpRight");
 			rigidbody.AddForce(new Vector3(200f,400,0));
 				}

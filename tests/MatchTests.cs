@@ -103,6 +103,21 @@ public class MatchTests
         play.Run("hit Keeper TutorialBall", "wait 4.2", "swipe 640 500 340 500");
         Assert.Equal("JumpLeft", play.Get<Animator>("Keeper").State);
         Assert.True(play.Get<Rigidbody>("Keeper").velocity.x < 0);
+        Assert.Equal(600 * 0.02f, play.Get<Rigidbody>("Keeper").velocity.magnitude, 3);
+    }
+
+    [Fact]
+    public void Keeper_SwipeEndedWhereItCannotLaunchIsDropped()
+    {
+        var play = new Play().Run("wait 2.1", "load GameScene");
+        play.Get<PlayerTouch>("Keeper").enabled = true;
+        play.Get<PlayerMouse>("Keeper").enabled = false;
+        play.Run("wait 2.1", "hit Keeper TutorialBall", "wait 4.2");
+        Engine.Touches.Add(new Touch { phase = TouchPhase.Began, position = new Vector2(640, 300) });
+        play.Run("wait 0.016").Shot("Net", 0.016f);  // a goal while the finger is down
+        Engine.Touches.Add(new Touch { phase = TouchPhase.Ended, position = new Vector2(340, 300) });
+        play.Run("wait 3", "swipe 100 500 400 500");
+        Assert.Equal("JumpRight", play.Get<Animator>("Keeper").State);
     }
 
     [Fact]
@@ -171,6 +186,15 @@ public class MatchTests
     }
 
     [Fact]
+    public void Shots_AfterAGoalOnlyTheNewChainShoots()
+    {
+        var play = new Play().Match().Goal();
+        int thrown = Manager(play).LaunchedBall;
+        play.Run("wait 8");  // the shot due before the goal is not thrown as well
+        Assert.Equal(thrown, Manager(play).LaunchedBall);
+    }
+
+    [Fact]
     public void Start_TutorialSkippedOnceCompleted()
     {
         var first = new Play().Match();
@@ -214,9 +238,21 @@ public class MatchTests
     }
 
     [Fact]
+    public void Keeper_DiveSpeedIsTheSameAtAnyFrameRate()
+    {
+        var play = new Play().Match().Run("click 1100 300");
+        float x = play.Get<Rigidbody>("Keeper").velocity.x;
+        play.Run("wait 1");
+        Engine.Press(0);
+        Engine.Frame(1 / 20f);  // a slow frame
+        Assert.Equal("JumpRight", play.Get<Animator>("Keeper").State);
+        Assert.Equal(x, play.Get<Rigidbody>("Keeper").velocity.x, 3);
+    }
+
+    [Fact]
     public void Keeper_ClickOnPauseButtonDoesNotDive()
     {
-        var play = new Play().Match();
+        var play = new Play().Run("screen 1920 1200").Match();  // the GUI scaled by 1.5
         play.Press("pause_button");
         Assert.Equal("Idle", play.Get<Animator>("Keeper").State);
         Assert.False(play.Printed("[audio] Keeper plays jump"));
@@ -244,6 +280,9 @@ public class MatchTests
         play.Run("key Escape");
         Assert.Equal(1f, Time.timeScale);
         Assert.False(play.Drew("DESPAUSAR"));
+
+        var countdown = new Play().Run("wait 2.1", "load GameScene", "wait 2.1", "hit Keeper TutorialBall", "key Escape", "key Escape");
+        Assert.Equal(GameControl.GameState.Start, countdown.Get<GameControl>("GameControl").gameState);
     }
 
     [Fact]

@@ -59,12 +59,17 @@ public class ScreenTests
         Assert.True(raised.UserLogged);
         Assert.True(facebook.Drew("Parabéns " + ManagerHelper.VelvetraID.CurrentUser.UserName + "!"));
         Assert.True(facebook.Drew("Seu recorde foi enviado para o ranking mundial!"));
+        Assert.Equal(",1;", Local(facebook));  // sent once
 
         var email = Record().Run(Email);
         Assert.True(email.Printed("[open url] http://www.velvetraid.example/login?token="));
         Assert.True(email.Drew("Aguardando autenticação"));
         Assert.Null(ManagerHelper.VelvetraID.CurrentUser);
-        email.Run("wait 2.2");
+        raised = null;
+        email.Get<VelvetraLoginManager>("LoginManager(Clone)").OnLoginCompleted += a => raised = a;
+        email.Run("wait 3.2");  // the link is confirmed at 2 s, then the panel slides out
+        Assert.True(raised.UserLogged);
+        Assert.Null(email.Find("LoginManager(Clone)"));
         Assert.False(email.Drew("Aguardando autenticação"));
         Assert.True(email.Drew("Parabéns " + ManagerHelper.VelvetraID.CurrentUser.UserName + "!"));
     }
@@ -84,6 +89,31 @@ public class ScreenTests
         Assert.True(panel == null);
         Assert.False(play.Drew("Aguardando autenticação"));
         Assert.Null(ManagerHelper.VelvetraID.CurrentUser);
+    }
+
+    [Fact]
+    public void LoginPanel_GoneAfterItsLogin_TheSharedManagersNoLongerCallIt()
+    {
+        var play = Record().Run(Facebook, "wait 1");
+        int answers = 0;
+        ManagerHelper.VelvetraID.OnAuthenticateEmailCompleted += (sender, e) => answers++;
+        ManagerHelper.Hardware.LoginWithBroker(ManagerHelper.VelvetraID.Providers[0]);  // a later login elsewhere
+        Assert.Equal(0, answers);
+    }
+
+    [Fact]
+    public void EvritroAuthManager_EachPollAnswersOnce()
+    {
+        var play = new Play();
+        var auth = new EvritroAuthManager { PoolingTime = 0 };
+        int answers = 0;
+        auth.OnEvritroAuthCompleted += sucess => answers++;
+        for (int i = 0; i < 3; i++)
+        {
+            play.Run("wait 0.016");
+            auth.RequestAuth();
+        }
+        Assert.Equal(3, answers);
     }
 
     [Fact]
@@ -162,7 +192,7 @@ public class ScreenTests
         Assert.True(play.Printed("Problem when download www.example/b.png"));
         Assert.Null(web.CurrentTexture);
         Assert.Equal(("confirm", 150, 50), (local.CurrentTexture.name, local.Width, local.Height));
-        Assert.Throws<NullReferenceException>(() => new SimpleSprite("missing"));
+        Assert.Equal(0, new SimpleSprite("missing").Width);
         Assert.True(play.Printed("Erro ao carregar Textura - Caminho: missing"));
     }
 }

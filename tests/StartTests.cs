@@ -144,10 +144,15 @@ public class StartTests
         Assert.InRange(play.Find("ProtoBall(Clone)").transform.position.y, -3f, -2.5f); // leaves from below the background
         Assert.Equal("JumpLeft", play.Get<Animator>("Pulo").State);
         Assert.Equal("(-200.0, 400.0, 0.0)", play.Get<Rigidbody>("Pulo").force.ToString());
-        play.Run("wait 2");
+        play.Run("wait 2");  // 7.4 units from its start at 3 units/s
+        Assert.NotEqual("(5.0, 2.5, 0.0)", play.Find("ProtoBall(Clone)").transform.position.ToString());
+        play.Run("wait 0.5");
         Assert.Equal("(5.0, 2.5, 0.0)", play.Find("ProtoBall(Clone)").transform.position.ToString());
         play.Run("click 1040 200 1");
         Assert.Equal("JumpRight", play.Get<Animator>("Pulo").State);
+        Assert.Equal("(0.0, 800.0, 0.0)", play.Get<Rigidbody>("Pulo").force.ToString());
+        play.Find("Pulo").transform.position = new Vector3(4, 3, 0);  // in the air: no jump
+        play.Run("click 1040 200");
         Assert.Equal("(0.0, 800.0, 0.0)", play.Get<Rigidbody>("Pulo").force.ToString());
 
         play.Run("key Space");
@@ -162,7 +167,7 @@ public class StartTests
         Assert.Equal("(300.0, 300.0, 0.0)", play.Get<Rigidbody>("Genie").force.ToString());
 
         Assert.Contains(Engine.Drawn, d => d.Kind == "Texture" && d.Texture == "background" && d.Rect.width == 400 && d.Rect.height == 250);
-        Assert.Equal(2, Engine.Drawn.Count(d => d.Kind == "Button" && d.Texture == "confirm"));
+        Assert.Equal(new[] { "confirm", "cancel" }, Engine.Drawn.Where(d => d.Kind == "Button").Select(d => d.Texture));
         Assert.Equal("(0.0, 1.0, 0.0)", play.Find("MessageBoxSprite").transform.position.ToString());
     }
 

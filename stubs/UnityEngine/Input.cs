@@ -41,6 +41,8 @@ namespace UnityEngine
 
         /// <summary>Seconds of this frame, already scaled by timeScale.</summary>
         public static float deltaTime { get; internal set; }
+        /// <summary>The physics step, Unity's default; not scaled.</summary>
+        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time { get { return (float)Engine.clock; } }
         public static float timeSinceLevelLoad { get { return (float)Engine.levelClock; } }
         public static float timeScale { get { return _timeScale; } set { _timeScale = value; } }

@@ -146,6 +146,8 @@ namespace UnityEngine
         internal static void DestroyNow(Object obj)
         {
             if (!Alive(obj)) return;
+            IEnumerable<Object> parts = obj is GameObject g ? g.components : new[] { obj };
+            foreach (var b in parts.OfType<MonoBehaviour>().Where(b => b.awoken).ToList()) Engine.Call(b, "OnDestroy");
             if (obj is GameObject go)
             {
                 foreach (var child in go.transform.children.ToList()) DestroyNow(child.gameObject);

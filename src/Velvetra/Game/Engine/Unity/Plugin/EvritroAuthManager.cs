@@ -73,7 +73,8 @@ namespace Velvetra.Game.Engine.Unity.Plugin
                     break;
                 default:
                     _getPreAuthFail = true;
-                    // On failure the URL and token are left unset, so polling sends a null token.
+                    // On failure the URL and token are left unset; the next poll reports the
+                    // failure instead.
                     return;
             }
 
@@ -88,7 +89,8 @@ namespace Velvetra.Game.Engine.Unity.Plugin
         
         /// <summary>
         /// Call this every frame; it sends a status request only after more than PoolingTime
-        /// seconds have passed, 2 by default.
+        /// seconds have passed, 2 by default, and only once the pre-auth token is there. A failed
+        /// token request is reported to subscribers as a failed sign-in.
         /// </summary>
         public void RequestAuth()
         {
@@ -96,13 +98,24 @@ namespace Velvetra.Game.Engine.Unity.Plugin
             if (_time > PoolingTime)
             {
                 _time = 0;
+                if (_getPreAuthFail)
+                {
+                    if (_evritroAuthCompleted != null)
+                    {
+                        _evritroAuthCompleted(false);
+                    }
+                    return;
+                }
+                if (_preAuthToken == null)
+                {
+                    return;
+                }
                 if (_getPreAuthStatus == null)
                 {
+                    // The handler is added once, with the status request it listens to.
                     _getPreAuthStatus = new GetPreAuthStatus();
+                    _getPreAuthStatus.OnGetPreAuthTokenStatus += HandleOnGetPreAuthTokenStatus;
                 }
-                // The handler is added again on every poll, so each later reply calls it once for
-                // every poll made so far.
-                _getPreAuthStatus.OnGetPreAuthTokenStatus += HandleOnGetPreAuthTokenStatus;
                 _getPreAuthStatus.GetStatus(_preAuthToken);
             }
         }

@@ -31,6 +31,7 @@ namespace Velvetra.Game.Engine.Unity.Plugin
         List<SimpleSprite> _globalScoreSprite;
         List<SimpleSprite> _localScoreSprite;
         List<ScoreItem> _localItems;
+        bool _showLocal;
 
         public Texture2D[] LocalButtonImage;
         public Texture2D[] GlobalButtonImage;
@@ -113,18 +114,19 @@ namespace Velvetra.Game.Engine.Unity.Plugin
 
             RetrieveLocalScore();
 
-            // Hides only local rows that already exist. If the file load completes later, its rows
-            // are added while still visible and overlap the global rows until a tab is clicked.
+            // Hides the local rows that already exist. Rows made later take the open tab's look in
+            // GenerateScoreItens.
             _localScoreSprite.ForEach(x => x.Visible = false);
         }
 
         /// <summary>
-        /// Closing and Escape both end up here. The scene name is fixed, so the ChangeScene field
-        /// has no effect.
+        /// Closing and Escape both end up here, and go to the ChangeScene field's scene. A local
+        /// file load still pending is no longer listened to.
         /// </summary>
         private void closeButton_OnClick()
         {
-            Application.LoadLevel("MenuScene");
+            ManagerHelper.File.OnLoadFileCompleted -= File_OnLoadFileCompleted;
+            Application.LoadLevel(ChangeScene);
             Destroy(gameObject);
         }
 
@@ -280,6 +282,9 @@ namespace Velvetra.Game.Engine.Unity.Plugin
                 }
 
             }
+
+            // Rows that arrive after a tab was chosen follow that tab.
+            if (_showLocal) ShowLocalScore(); else ShowGlobalScore();
         }
 
         public void Update()
@@ -328,6 +333,7 @@ namespace Velvetra.Game.Engine.Unity.Plugin
 
             _localScoreSprite.ForEach(x => x.Visible = false);
             _globalScoreSprite.ForEach(x => x.Visible = true);
+            _showLocal = false;
         }
 
         private void ShowLocalScore()
@@ -337,6 +343,7 @@ namespace Velvetra.Game.Engine.Unity.Plugin
 
             _localScoreSprite.ForEach(x => x.Visible = true);
             _globalScoreSprite.ForEach(x => x.Visible = false);
+            _showLocal = true;
         }
         #endregion
 

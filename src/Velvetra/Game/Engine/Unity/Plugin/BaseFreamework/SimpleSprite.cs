@@ -356,9 +356,9 @@ namespace Velvetra.Game.Engine.Unity.Plugin.BaseFreamework
                     Debug.LogError("Erro ao carregar Textura - Caminho: " + path);
                 }
 
-                // Sizes the sprite to the texture's own pixel size; a failed load that gives null
-                // throws here after the error is logged.
-                RedefineTamanho();
+                // Sizes the sprite to the texture's own pixel size; after a failed load, logged
+                // above, the size stays 0.
+                if (_texture != null) RedefineTamanho();
             }
             _position = new Vector2();
             _scale = new Vector2(1, 1);

@@ -83,10 +83,11 @@ namespace Velvetra.Game.SuperPenaty.Unity.Assets.Scripts.Player
                     
                 direction = direction.normalized;
 
-                float time = Time.deltaTime;
+                float time = Time.fixedDeltaTime;
 
-                // Speed is scaled by this frame's deltaTime, so launch speed varies with frame
-                // time. For example, speed 600 at 0.016 s gives about 9.6 units/s.
+                // Speed is scaled by the fixed physics step, not this frame's time, so launch
+                // speed is the same at any frame rate. For example, speed 600 at 0.02 s gives 12
+                // units/s.
                 rigidbody.velocity = new Vector3(direction.x * speed * time, direction.y * speed * time, 0);
 
                 _clicked = false;

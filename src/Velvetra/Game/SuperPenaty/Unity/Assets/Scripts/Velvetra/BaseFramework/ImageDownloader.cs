@@ -62,21 +62,23 @@ namespace Velvetra.Game.SuperPenaty.Unity.Assets.Scripts.Velvetra.BaseFramework
 
         private IEnumerator DownloadRoutine()
         {
+            // This run keeps its own request, even if DownloadImage starts another meanwhile.
+            var downloader = _downloader;
+
             // Yielding the WWW object suspends the coroutine until the download finishes or fails.
-            yield return _downloader;
+            yield return downloader;
 
             Debug.Log("Download completed");
 
-            var error = _downloader.error;
-            var url = _downloader.url;
+            var error = downloader.error;
+            var url = downloader.url;
             if (string.IsNullOrEmpty(error))
             {
-                // Without a subscriber the texture is never read and the request is not disposed;
-                // the texture is read before Dispose because it comes from the request.
+                // Without a subscriber the texture is never read; the texture is read before
+                // Dispose, below, because it comes from the request.
                 if (OnDownloadImageCompleted != null)
                 {
-                    var texture = _downloader.texture;
-                    _downloader.Dispose();
+                    var texture = downloader.texture;
                     OnDownloadImageCompleted.Invoke(texture);
                 }
             }
@@ -85,6 +87,9 @@ namespace Velvetra.Game.SuperPenaty.Unity.Assets.Scripts.Velvetra.BaseFramework
                 Debug.Log("Problem when download " + url + ": " + error);
                 Debug.Log("Are you sure you are trying download an image?");
             }
+
+            // The request is let go however it ended.
+            downloader.Dispose();
         }
 
         #endregion
