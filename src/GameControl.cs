@@ -581,6 +581,8 @@ public class GameControl : MonoBehaviour
 		if (GUI.Button (new Rect (difX - 357/2f, difY + 84 + 20, 357, 84), "MENU")) 
 		{
 			Screen.showCursor = true;
+			// The menu runs at normal speed, not at the pause's.
+			Time.timeScale = 1;
 
 			Application.LoadLevel ( "MenuScene" );
 		}

@@ -291,6 +291,7 @@ public class MatchTests
         var play = new Play().Match().Run("key Escape");
         play.Press("MENU");
         Assert.Equal("MenuScene", Engine.SceneName);
+        Assert.Equal(1f, Time.timeScale);
     }
 
     [Fact]
