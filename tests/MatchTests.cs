@@ -94,10 +94,7 @@ public class MatchTests
     [Fact]
     public void Job08_KeeperByTouch_SwipeDives()
     {
-        var play = new Play().Run("wait 2.1", "load GameScene");
-        play.Get<PlayerTouch>("Keeper").enabled = true;
-        play.Get<PlayerMouse>("Keeper").enabled = false;
-        play.Run("wait 2.1");
+        var play = TouchMatch(new Play()).Run("wait 2.1");
         Assert.True(play.Find("Tutorial").activeSelf);
         Assert.False(play.Find("TutorialCursor").activeSelf);
         play.Run("hit Keeper TutorialBall", "wait 4.2", "swipe 640 500 340 500");
@@ -109,10 +106,7 @@ public class MatchTests
     [Fact]
     public void Keeper_SwipeEndedWhereItCannotLaunchIsDropped()
     {
-        var play = new Play().Run("wait 2.1", "load GameScene");
-        play.Get<PlayerTouch>("Keeper").enabled = true;
-        play.Get<PlayerMouse>("Keeper").enabled = false;
-        play.Run("wait 2.1", "hit Keeper TutorialBall", "wait 4.2");
+        var play = TouchMatch(new Play()).Run("wait 2.1", "hit Keeper TutorialBall", "wait 4.2");
         Engine.Touches.Add(new Touch { phase = TouchPhase.Began, position = new Vector2(640, 300) });
         play.Run("wait 0.016").Shot("Net", 0.016f);  // a goal while the finger is down
         Engine.Touches.Add(new Touch { phase = TouchPhase.Ended, position = new Vector2(340, 300) });
@@ -362,6 +356,15 @@ public class MatchTests
         control.GrowTime = grow;
         control.MinValue = min;
         return play.Run("wait 2.1", "hit Keeper TutorialBall", then);
+    }
+
+    /// <summary>A first match where touch is the enabled input, as on a build that enables it.</summary>
+    static Play TouchMatch(Play play)
+    {
+        play.Run("wait 2.1", "load GameScene");
+        play.Get<PlayerTouch>("Keeper").enabled = true;
+        play.Get<PlayerMouse>("Keeper").enabled = false;
+        return play;
     }
 
     static GameManager Manager(Play play) => play.Get<GameManager>("GameManager");
