@@ -39,7 +39,7 @@ public class GameControl : MonoBehaviour
 	private int  _auxGoal = 0, _auxCombo = 0;
 	public List<Sprite> TypesOfGoalsChange;
 	public List<SpriteRenderer> SpritesToChangeOnAnimationGoal;
-	private Sprite aux;
+	private Sprite _goalSprite;
 	public GameObject LoginManager;
 	private string _sound;
 
@@ -52,7 +52,7 @@ public class GameControl : MonoBehaviour
 	
 	public ScoreBoard scoreBoard;
 	public VelvetraAdsManager _scoreAD;
-	private Torcida _tocida;
+	private Torcida _torcida;
 
 	float difX = 640, difY = 400;
 
@@ -66,8 +66,8 @@ public class GameControl : MonoBehaviour
 	public GUISkin Skin;
 	public GUIStyle PointGUIStyle;
 	
-	bool _newRercord, _alreadyGameOver;
-	bool _justOneAnimation, _GoalanimationRunning;
+	bool _newRecord, _alreadyGameOver;
+	bool _justOneAnimation, _goalAnimationRunning;
 	bool StopGameOver;
 	bool WaitForGameOver;
 	float TimeForGameOver;
@@ -108,7 +108,7 @@ public class GameControl : MonoBehaviour
 		// also covers the music source if it already exists.
 		AudioController.Instance.Play(soundGameRunning, AudioController.SoundType.Music);
 		
-		_tocida = GameObject.FindGameObjectWithTag("PlaquesControl").GetComponent<Torcida>();
+		_torcida = GameObject.FindGameObjectWithTag("PlaquesControl").GetComponent<Torcida>();
 		CalculateScale();
 
 		if(audio != null)
@@ -311,7 +311,7 @@ public class GameControl : MonoBehaviour
 		_gameManager.Goals = 0;
 		_gameManager.BallMiss = 0;
 		_alreadyGameOver = false;
-		_newRercord = false;
+		_newRecord = false;
 		_time = 0;
 		Time.timeScale = 1;
 	}
@@ -331,7 +331,7 @@ public class GameControl : MonoBehaviour
 		{
 			CountDown.SetActive(false);
 			_canShoot = true;
-			_tocida.PlayTorcida();
+			_torcida.PlayTorcida();
 			gameState = GameState.Running;
 		}
 	}
@@ -369,13 +369,13 @@ public class GameControl : MonoBehaviour
 			{
 			// TypesOfGoalsChange needs at least three entries, in Ball, Chicken, Suitcase order.
 			case GameManager.TypeOfGoals.Ball:
-				aux = TypesOfGoalsChange[0];
+				_goalSprite = TypesOfGoalsChange[0];
 				break;
 			case GameManager.TypeOfGoals.Chicken:
-				aux = TypesOfGoalsChange[1];
+				_goalSprite = TypesOfGoalsChange[1];
 				break;
 			case GameManager.TypeOfGoals.Suitcase:
-				aux = TypesOfGoalsChange[2];
+				_goalSprite = TypesOfGoalsChange[2];
 				break;
 			default:
 				break;
@@ -385,24 +385,24 @@ public class GameControl : MonoBehaviour
 			switch (_gameManager.Goals) 
 			{
 			case 1:
-				SpritesToChangeOnAnimationGoal[0].sprite = aux;
+				SpritesToChangeOnAnimationGoal[0].sprite = _goalSprite;
 				SpritesToChangeOnAnimationGoal[0].enabled = true;
 
-				SpritesToChangeGoal[0].sprite = aux;
+				SpritesToChangeGoal[0].sprite = _goalSprite;
 				SpritesToChangeGoal[0].enabled = true;
 				break;
 			case 2:
-				SpritesToChangeOnAnimationGoal[1].sprite = aux;
+				SpritesToChangeOnAnimationGoal[1].sprite = _goalSprite;
 				SpritesToChangeOnAnimationGoal[1].enabled = true;
 
-				SpritesToChangeGoal[1].sprite = aux;
+				SpritesToChangeGoal[1].sprite = _goalSprite;
 				SpritesToChangeGoal[1].enabled = true;
 				break;
 			case 3:
-				SpritesToChangeOnAnimationGoal[2].sprite = aux;
+				SpritesToChangeOnAnimationGoal[2].sprite = _goalSprite;
 				SpritesToChangeOnAnimationGoal[2].enabled = true;
 
-				SpritesToChangeGoal[2].sprite = aux;
+				SpritesToChangeGoal[2].sprite = _goalSprite;
 				SpritesToChangeGoal[2].enabled = true;
 				break;
 			default:
@@ -413,10 +413,10 @@ public class GameControl : MonoBehaviour
 
 		if(_goalAnimation.GetCurrentAnimatorStateInfo(0).IsName("PlacarAnimation"))
 		{
-			_GoalanimationRunning = true;
+			_goalAnimationRunning = true;
 		}
 
-		if(!_goalAnimation.GetCurrentAnimatorStateInfo(0).IsName("PlacarAnimation") && _GoalanimationRunning)
+		if(!_goalAnimation.GetCurrentAnimatorStateInfo(0).IsName("PlacarAnimation") && _goalAnimationRunning)
 		{
 			// The shot still pending from before the goal is dropped, as the new chain starts here.
 			CancelInvoke ();
@@ -424,7 +424,7 @@ public class GameControl : MonoBehaviour
 			_canShoot = true;
 			_backTime = 0;
 			gameState = GameState.Running;
-			_GoalanimationRunning = false;
+			_goalAnimationRunning = false;
 		}
 	}
 
@@ -456,7 +456,7 @@ public class GameControl : MonoBehaviour
 				_chickenChance = 0;
 				bIndex = 1;
 			}
-			var b = (GameObject) Instantiate (ObjectsToThrow [bIndex].gameObject, transform.position, Quaternion.Euler (0, 180f, 0));
+			Instantiate (ObjectsToThrow [bIndex].gameObject, transform.position, Quaternion.Euler (0, 180f, 0));
 			
 			switch (bIndex) {
 			case 0:
@@ -593,15 +593,15 @@ public class GameControl : MonoBehaviour
 		GUI.DrawTexture (new Rect (0, 0, 1280, 800), BlackGround);
 		GUI.DrawTexture (new Rect (difX - 932/2, difY- 590/2, 932, 590), BackGround);
 
-		if(!_newRercord) DrawDialog3();
+		if(!_newRecord) DrawDialog3();
 		else if(_evritroBehaviourManager.PromoVersion) DrawDialogPromo();
 		else if(ManagerHelper.VelvetraID.CurrentUser != null) DrawDialog2();
 		else DrawDialog1();
 
 		if (GUI.Button (new Rect(difX + 20, difY + 240, 357, 84), "JOGAR DE NOVO")) 
 		{			
-			string aux = SwitchScreenResolution.GetAspect () == SwitchScreenResolution.Aspects.FullScreen ? "GameScene" : "GameSceneFull";
-			Application.LoadLevel ( aux );
+			string sceneName = SwitchScreenResolution.GetAspect () == SwitchScreenResolution.Aspects.FullScreen ? "GameScene" : "GameSceneFull";
+			Application.LoadLevel ( sceneName );
 		}
 	}
 
@@ -630,9 +630,9 @@ public class GameControl : MonoBehaviour
 		if(_submitScore)
 		{
 			_submitScore = false;
-			var sa = new VelvetraScoreManager();
+			var scoreManager = new VelvetraScoreManager();
 
-			sa.SubmitScore(_gameManager.Defenses);
+			scoreManager.SubmitScore(_gameManager.Defenses);
 		}	
 	}
 	
@@ -663,9 +663,9 @@ public class GameControl : MonoBehaviour
 				// when a login fails. A login that succeeds leaves it to DrawDialog2.
 				_loginManager.GetComponent<VelvetraLoginManager>().OnLoginCompleted += delegate(VelvetraLoginArgs e) {
 					
-					var sa = new VelvetraScoreManager();
+					var scoreManager = new VelvetraScoreManager();
 					
-					if(!e.UserLogged) sa.SubmitScore(_gameManager.Defenses);
+					if(!e.UserLogged) scoreManager.SubmitScore(_gameManager.Defenses);
 				};
 			}
 		}
@@ -674,9 +674,9 @@ public class GameControl : MonoBehaviour
 			_loginManager.GetComponent<VelvetraLoginManager>().LoginWithVelvetraID();
 			_loginManager.GetComponent<VelvetraLoginManager>().OnLoginCompleted += delegate(VelvetraLoginArgs e) {
 
-				var sa = new VelvetraScoreManager();
+				var scoreManager = new VelvetraScoreManager();
 
-				if(!e.UserLogged) sa.SubmitScore(_gameManager.Defenses);
+				if(!e.UserLogged) scoreManager.SubmitScore(_gameManager.Defenses);
 
 				if(String.IsNullOrEmpty(e.Message))
 				{
@@ -702,20 +702,20 @@ public class GameControl : MonoBehaviour
 		// After that BestScore equals Defenses and the comparison fails.
 		if(PlayerPrefs.HasKey("BestScore"))
 		{
-			int aux = PlayerPrefs.GetInt("BestScore");
-			if(aux < _gameManager.Defenses)
+			int bestScore = PlayerPrefs.GetInt("BestScore");
+			if(bestScore < _gameManager.Defenses)
 			{				
 				if(_evritroBehaviourManager.PromoVersion)
 				{
 					Debug.Log("Submit score");
-					var sa = new VelvetraScoreManager();
+					var scoreManager = new VelvetraScoreManager();
 					
-					sa.SubmitScore(_gameManager.Defenses);
+					scoreManager.SubmitScore(_gameManager.Defenses);
 				}
 				
 				PlayerPrefs.SetInt("BestScore", _gameManager.Defenses);
 				_submitScore = true;
-				_newRercord = true;
+				_newRecord = true;
 			}
 		}
 		else
@@ -726,15 +726,15 @@ public class GameControl : MonoBehaviour
 		// Waits for the last goal's scoreboard animation to play out before raising the camera.
 		if(_goalAnimation.GetCurrentAnimatorStateInfo(0).IsName("PlacarAnimation"))
 		{
-			_GoalanimationRunning = true;
+			_goalAnimationRunning = true;
 		}
 		
-		if(!_goalAnimation.GetCurrentAnimatorStateInfo(0).IsName("PlacarAnimation") && _GoalanimationRunning)
+		if(!_goalAnimation.GetCurrentAnimatorStateInfo(0).IsName("PlacarAnimation") && _goalAnimationRunning)
 		{
 			StopGameOver = true;
 			CameraAnimator.SetTrigger("Up");			
 			gameState = GameState.WaitingForUp;
-			_GoalanimationRunning = false;
+			_goalAnimationRunning = false;
 		}
 	}
 
