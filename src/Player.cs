@@ -191,9 +191,7 @@ public class Player : MonoBehaviour {
 
     void CastRayToWorld(){
 		Ray vRayMouseToWorld = Camera.main.ScreenPointToRay (Input.mousePosition);
-		Vector3 vPointedPosition = vRayMouseToWorld.origin + (vRayMouseToWorld.direction * distance);
-		
-		_mouseWorldPosition = vPointedPosition;
+		_mouseWorldPosition = vRayMouseToWorld.origin + (vRayMouseToWorld.direction * distance);
 	}	
 	
 	void OnMouseOver(){		

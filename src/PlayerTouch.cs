@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class PlayerTouch : PlayerBase
 {
-    private bool _canFinnishTouch;
+    private bool _canFinishTouch;
 
     private Vector3 _initialPos;
     private Vector3 _finalPos;
@@ -53,17 +53,17 @@ public class PlayerTouch : PlayerBase
                                             {
                                                 // A second Began is ignored until the current swipe
                                                 // ends, so the recorded start stays put.
-                                                if (!_canFinnishTouch)
+                                                if (!_canFinishTouch)
                                                 {
                                                     _initialPos = ConvertInputPos(touch.position);
-                                                    _canFinnishTouch = true;
+                                                    _canFinishTouch = true;
                                                 }
                                             }
 
                                             // Ended is handled only if all the state checks still
                                             // pass in that frame. Otherwise the swipe is dropped
                                             // below.
-                                            if (_canFinnishTouch && touch.phase == TouchPhase.Ended)
+                                            if (_canFinishTouch && touch.phase == TouchPhase.Ended)
                                             {
                                                 audio.PlayOneShot(soundJump);
                                                 _finalPos = ConvertInputPos(touch.position);
@@ -73,9 +73,7 @@ public class PlayerTouch : PlayerBase
                                                 // The direction comes from the swipe vector, not the
                                                 // player's position. A tap with no movement
                                                 // normalises to zero, so the player is not launched.
-                                                Vector3 direction = _finalPos - _initialPos;
-
-                                                direction = direction.normalized;
+                                                Vector3 direction = (_finalPos - _initialPos).normalized;
 
                                                 float time = Time.fixedDeltaTime;
 
@@ -84,7 +82,7 @@ public class PlayerTouch : PlayerBase
                                                 // rate.
                                                 rigidbody.velocity = new Vector3(direction.x * speed * time, direction.y * speed * time, 0);
 
-                                                _canFinnishTouch = false;
+                                                _canFinishTouch = false;
                                             }
                                         }
                                     }
@@ -100,7 +98,7 @@ public class PlayerTouch : PlayerBase
             TouchPhase phase = Input.GetTouch(0).phase;
             if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled)
             {
-                _canFinnishTouch = false;
+                _canFinishTouch = false;
             }
         }
 

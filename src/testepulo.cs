@@ -38,7 +38,6 @@ public class testepulo : MonoBehaviour {
 	void CastRayToWorld(){
 		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);//cast ray from the camera to the mouse position
 		// Takes the point distance units, 10 by default, along the camera ray.
-		Vector3 mouseOnWorld = ray.origin + ray.direction * distance;
-		_mouseWorldPosition = mouseOnWorld;
+		_mouseWorldPosition = ray.origin + ray.direction * distance;
 	}
 }

@@ -178,10 +178,9 @@ namespace Velvetra.Game.SuperPenaty.Unity.Assets.Scripts.Player
         {
             // The extra -0.25 per call is added only while falling, so descent speeds up beyond
             // normal gravity but rising is untouched.
-            float y = rigidbody.velocity.y;
-            if (y < 0)
+            if (rigidbody.velocity.y < 0)
             {
-                rigidbody.velocity = new Vector3(rigidbody.velocity.x, rigidbody.velocity.y + -0.25f, rigidbody.velocity.z);
+                rigidbody.velocity = new Vector3(rigidbody.velocity.x, rigidbody.velocity.y - 0.25f, rigidbody.velocity.z);
             }
 
             //correção de saida

@@ -77,11 +77,7 @@ namespace Velvetra.Game.SuperPenaty.Unity.Assets.Scripts.Player
                 GetJumpDirection(mousePos);
                 SetAnimation();
 
-                var initialPosition = transform.position;
-
-                Vector3 direction = mousePos  - initialPosition;
-                    
-                direction = direction.normalized;
+                Vector3 direction = (mousePos - transform.position).normalized;
 
                 float time = Time.fixedDeltaTime;
 
