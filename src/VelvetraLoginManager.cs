@@ -53,8 +53,8 @@ public class VelvetraLoginManager : MonoBehaviour
         Sprites = new List<SimpleSprite>();
         // Scale from the 1280x800 design space to the real screen. For example, 1920x1200 gives
         // 1.5 and 1.5. OnGUI applies it, so every sprite position below is in 1280x800 units.
-        _scaleX = (float)(Screen.width / 1280.0);
-        _scaleY = (float)(Screen.height / 800.0);
+        _scaleX = Screen.width / 1280.0f;
+        _scaleY = Screen.height / 800.0f;
 
         _loginArgs = new VelvetraLoginArgs();
 
@@ -303,11 +303,11 @@ public class VelvetraLoginManager : MonoBehaviour
     /// Polling stops and all drawing is hidden either way; the panel then closes, raising
     /// OnLoginCompleted with the result, and is destroyed.
     /// </summary>
-    void HandleOnEvritroAuthCompleted(bool sucess)
+    void HandleOnEvritroAuthCompleted(bool success)
     {
         _requestAuth = false;
         _hideLogin = true;
-        _loginArgs.UserLogged = sucess;
+        _loginArgs.UserLogged = success;
         _closeMenu = true;
     }
 

@@ -16,7 +16,7 @@ namespace Velvetra.Game.SuperPenaltyScore
 
         #region OnGetRankCompleted
 
-        public delegate void GetRankCompleted(bool sucess, List<ScoreItem> scoreItens);
+        public delegate void GetRankCompleted(bool success, List<ScoreItem> scoreItens);
         private GetRankCompleted _getRankCompleted;
         public event GetRankCompleted OnGetRankCompleted
         {
@@ -143,16 +143,12 @@ namespace Velvetra.Game.SuperPenaltyScore
         string ReadLocalScore(Stream fileStream)
         {
             string buffer = string.Empty;
-            Stream file = fileStream;
-
-            if (file != null)
+            if (fileStream != null)
             {
-                var writestream = file;
-
-                var bytes = new Byte[file.Length];
-                writestream.Position = 0;
+                var bytes = new Byte[fileStream.Length];
+                fileStream.Position = 0;
                 // The whole stream is read in one call, so its length must fit in an int.
-                writestream.Read(bytes, 0, (int)bytes.Length);
+                fileStream.Read(bytes, 0, bytes.Length);
 
                 buffer = System.Text.Encoding.UTF8.GetString(bytes, 0, bytes.Length);
 

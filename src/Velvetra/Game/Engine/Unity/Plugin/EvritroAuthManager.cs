@@ -13,7 +13,7 @@ namespace Velvetra.Game.Engine.Unity.Plugin
     {
         #region delegates
 
-        public delegate void EvritroAuthCompleted(bool sucess);
+        public delegate void EvritroAuthCompleted(bool success);
 
         #endregion
 
@@ -146,10 +146,6 @@ namespace Velvetra.Game.Engine.Unity.Plugin
         #region "Variables"
 
         private EvritroAuthCompleted _evritroAuthCompleted;
-
-        #endregion
-
-        #region "Variables"
 
         private GetPreAuthStatus _getPreAuthStatus;
         private bool _poolingRequest;

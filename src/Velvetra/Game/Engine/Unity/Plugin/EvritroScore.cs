@@ -66,11 +66,11 @@ namespace Velvetra.Game.Engine.Unity.Plugin
             _localItems = new List<ScoreItem>();
 
             // Added first so it is drawn beneath everything else and covers the whole screen.
-            var scoreBlackgroundSprite = new SimpleSprite();
-            scoreBlackgroundSprite.CurrentTexture = ScoreBlankBackground;
-            scoreBlackgroundSprite.Width = (int)ScreenManager.Instance.ScreenWidth;
-            scoreBlackgroundSprite.Height = (int)ScreenManager.Instance.ScreenHeight;
-            Sprites.Add(scoreBlackgroundSprite);
+            var scoreBackgroundSprite = new SimpleSprite();
+            scoreBackgroundSprite.CurrentTexture = ScoreBlankBackground;
+            scoreBackgroundSprite.Width = (int)ScreenManager.Instance.ScreenWidth;
+            scoreBackgroundSprite.Height = (int)ScreenManager.Instance.ScreenHeight;
+            Sprites.Add(scoreBackgroundSprite);
             
             var headerSprite = new SimpleSprite();
             headerSprite.CurrentTexture = HeaderImage;
@@ -95,7 +95,7 @@ namespace Velvetra.Game.Engine.Unity.Plugin
             _globalButton.CurrentTexture = GlobalButtonImage[0];
             _globalButton.Width = 308;
             _globalButton.Height = 325;
-            _globalButton.OnClick += new SimpleSprite.Click(globalButto_OnClick);
+            _globalButton.OnClick += new SimpleSprite.Click(globalButton_OnClick);
             _globalButton.Position = new Vector2(0, headerSprite.Height);
             Sprites.Add(_globalButton);
             _localButton = new SimpleSprite();
@@ -130,7 +130,7 @@ namespace Velvetra.Game.Engine.Unity.Plugin
             Destroy(gameObject);
         }
 
-        private void globalButto_OnClick()
+        private void globalButton_OnClick()
         {
             ShowGlobalScore();
         }
@@ -144,7 +144,7 @@ namespace Velvetra.Game.Engine.Unity.Plugin
         /// The success flag is ignored, so scoreItens must be a non-null list even when the fetch
         /// fails.
         /// </summary>
-        void _scoreManager_OnGetRankCompleted(bool sucess, List<ScoreItem> scoreItens)
+        void _scoreManager_OnGetRankCompleted(bool success, List<ScoreItem> scoreItens)
         {
             GenerateScoreItens(scoreItens, true);
         }
@@ -160,19 +160,19 @@ namespace Velvetra.Game.Engine.Unity.Plugin
 
             foreach (var item in scoreItens.OrderBy(x => x.Position))
             {
-                var rowBackgroudSprite = new SimpleSprite();
-                rowBackgroudSprite.CurrentTexture = RowBackgroundImage;
-                rowBackgroudSprite.Width = 918;
-                rowBackgroudSprite.Height = 65;
+                var rowBackgroundSprite = new SimpleSprite();
+                rowBackgroundSprite.CurrentTexture = RowBackgroundImage;
+                rowBackgroundSprite.Width = 918;
+                rowBackgroundSprite.Height = 65;
                 // Rows stack from the top of the global button, 65 px apart, with Position 1 at
                 // the top: Position 3 gives y = 147 + 130 = 277.
-                rowBackgroudSprite.Position = new Vector2(_globalButton.Position.x + _globalButton.Width + 5, _globalButton.Position.y + (item.Position - 1) * rowBackgroudSprite.Height);
-                Sprites.Add(rowBackgroudSprite);
+                rowBackgroundSprite.Position = new Vector2(_globalButton.Position.x + _globalButton.Width + 5, _globalButton.Position.y + (item.Position - 1) * rowBackgroundSprite.Height);
+                Sprites.Add(rowBackgroundSprite);
 
                 var positionSprite = new Label();
                 positionSprite.Width = 34;
                 positionSprite.Height = 51;
-                positionSprite.Position = new Vector2(rowBackgroudSprite.Position.x + 10, rowBackgroudSprite.Position.y);
+                positionSprite.Position = new Vector2(rowBackgroundSprite.Position.x + 10, rowBackgroundSprite.Position.y);
                 positionSprite.Text = string.Empty + item.Position + ".";
                 positionSprite.FontColor = Label.ConvertHexToDec("#286194");
                 positionSprite.FontSize = 24;
@@ -188,7 +188,7 @@ namespace Velvetra.Game.Engine.Unity.Plugin
                 usernameSprite.Text = item.Username;
                 usernameSprite.FontStyle = FontStyle.Bold;
                 usernameSprite.Alignment = TextAnchor.UpperLeft;
-                usernameSprite.Position = new Vector2(rowBackgroudSprite.Position.x + 45, rowBackgroudSprite.Position.y);
+                usernameSprite.Position = new Vector2(rowBackgroundSprite.Position.x + 45, rowBackgroundSprite.Position.y);
                 Sprites.Add(usernameSprite);
 
                 var scoreSprite = new Label();
@@ -200,7 +200,7 @@ namespace Velvetra.Game.Engine.Unity.Plugin
                 scoreSprite.Text = string.Empty + item.Score;
                 // Score is right-aligned in a 100 px box ending 50 px from the row's right edge,
                 // which leaves room for the "pts." label at width - 48.
-                scoreSprite.Position = new Vector2(rowBackgroudSprite.Position.x + rowBackgroudSprite.Width - 150, rowBackgroudSprite.Position.y);
+                scoreSprite.Position = new Vector2(rowBackgroundSprite.Position.x + rowBackgroundSprite.Width - 150, rowBackgroundSprite.Position.y);
                 Sprites.Add(scoreSprite);
 
                 var ptsSprite = new Label();
@@ -209,14 +209,14 @@ namespace Velvetra.Game.Engine.Unity.Plugin
                 ptsSprite.FontSize = 24;
                 ptsSprite.FontColor = Label.ConvertHexToDec("#244465");
                 ptsSprite.Alignment = TextAnchor.UpperLeft;
-                ptsSprite.Position = new Vector2(rowBackgroudSprite.Position.x + rowBackgroudSprite.Width - 48, rowBackgroudSprite.Position.y);
+                ptsSprite.Position = new Vector2(rowBackgroundSprite.Position.x + rowBackgroundSprite.Width - 48, rowBackgroundSprite.Position.y);
                 ptsSprite.Text = "pts.";
                 Sprites.Add(ptsSprite);
 
                 //Adiciona a row na lista local, ou remote
                 if (isGlobal == false)
                 {
-                    _localScoreSprite.Add(rowBackgroudSprite);
+                    _localScoreSprite.Add(rowBackgroundSprite);
                     _localScoreSprite.Add(positionSprite);
                     _localScoreSprite.Add(usernameSprite);
                     _localScoreSprite.Add(scoreSprite);
@@ -224,7 +224,7 @@ namespace Velvetra.Game.Engine.Unity.Plugin
                 }
                 else if (isGlobal == GLOBALVALUE)
                 {
-                    _globalScoreSprite.Add(rowBackgroudSprite);
+                    _globalScoreSprite.Add(rowBackgroundSprite);
                     _globalScoreSprite.Add(positionSprite);
                     _globalScoreSprite.Add(usernameSprite);
                     _globalScoreSprite.Add(scoreSprite);
@@ -237,48 +237,48 @@ namespace Velvetra.Game.Engine.Unity.Plugin
             // fall below the row area.
             for (int i = scoreItens.Count + 1; i <= 10; i++)
             {
-                SimpleSprite rowBackgroudSprite = new SimpleSprite();
-                rowBackgroudSprite.CurrentTexture = RowBackgroundImage;
-                rowBackgroudSprite.Width = 918;
-                rowBackgroudSprite.Height = 65;
-                rowBackgroudSprite.Position = new Vector2(_globalButton.Position.x + _globalButton.Width + 5, _globalButton.Position.y + (i - 1) * rowBackgroudSprite.Height);
-                Sprites.Add(rowBackgroudSprite);
+                SimpleSprite rowBackgroundSprite = new SimpleSprite();
+                rowBackgroundSprite.CurrentTexture = RowBackgroundImage;
+                rowBackgroundSprite.Width = 918;
+                rowBackgroundSprite.Height = 65;
+                rowBackgroundSprite.Position = new Vector2(_globalButton.Position.x + _globalButton.Width + 5, _globalButton.Position.y + (i - 1) * rowBackgroundSprite.Height);
+                Sprites.Add(rowBackgroundSprite);
 
-                Label noScrore = new Label();
-                noScrore.FontStyle = FontStyle.Bold;
-                noScrore.Alignment = TextAnchor.UpperLeft;
-                noScrore.Width = rowBackgroudSprite.Width;
-                noScrore.Height = rowBackgroudSprite.Height;
+                Label noScore = new Label();
+                noScore.FontStyle = FontStyle.Bold;
+                noScore.Alignment = TextAnchor.UpperLeft;
+                noScore.Width = rowBackgroundSprite.Width;
+                noScore.Height = rowBackgroundSprite.Height;
                 // The name reads "Global" but the same name is used for local placeholders too.
-                noScrore.Name = "_positionGlobalSprite" + i;
-                noScrore.FontSize = 24;
-                noScrore.FontColor = Label.ConvertHexToDec("#286194");
-                noScrore.Position = new Vector2(rowBackgroudSprite.Position.x + 10, rowBackgroudSprite.Position.y);
-                noScrore.Text = i.ToString();
-                Sprites.Add(noScrore);
+                noScore.Name = "_positionGlobalSprite" + i;
+                noScore.FontSize = 24;
+                noScore.FontColor = Label.ConvertHexToDec("#286194");
+                noScore.Position = new Vector2(rowBackgroundSprite.Position.x + 10, rowBackgroundSprite.Position.y);
+                noScore.Text = i.ToString();
+                Sprites.Add(noScore);
 
-                Label noScroreLabel = new Label();
-                noScroreLabel.Width = rowBackgroudSprite.Width - 5;
-                noScroreLabel.Height = rowBackgroudSprite.Height;
-                noScroreLabel.FontSize = 24;
-                noScroreLabel.FontColor = Label.ConvertHexToDec("#244465");
-                noScroreLabel.Position = new Vector2(rowBackgroudSprite.Position.x, rowBackgroudSprite.Position.y);
-                noScroreLabel.Text = "---";
-                noScroreLabel.Alignment = TextAnchor.LowerRight;
-                Sprites.Add(noScroreLabel);
+                Label noScoreLabel = new Label();
+                noScoreLabel.Width = rowBackgroundSprite.Width - 5;
+                noScoreLabel.Height = rowBackgroundSprite.Height;
+                noScoreLabel.FontSize = 24;
+                noScoreLabel.FontColor = Label.ConvertHexToDec("#244465");
+                noScoreLabel.Position = new Vector2(rowBackgroundSprite.Position.x, rowBackgroundSprite.Position.y);
+                noScoreLabel.Text = "---";
+                noScoreLabel.Alignment = TextAnchor.LowerRight;
+                Sprites.Add(noScoreLabel);
 
                 //Adiciona a row na lista local, ou remote
                 if (isGlobal == false)
                 {
-                    _localScoreSprite.Add(rowBackgroudSprite);
-                    _localScoreSprite.Add(noScrore);
-                    _localScoreSprite.Add(noScroreLabel);
+                    _localScoreSprite.Add(rowBackgroundSprite);
+                    _localScoreSprite.Add(noScore);
+                    _localScoreSprite.Add(noScoreLabel);
                 }
                 else if (isGlobal == GLOBALVALUE)
                 {
-                    _globalScoreSprite.Add(rowBackgroudSprite);
-                    _globalScoreSprite.Add(noScrore);
-                    _globalScoreSprite.Add(noScroreLabel);
+                    _globalScoreSprite.Add(rowBackgroundSprite);
+                    _globalScoreSprite.Add(noScore);
+                    _globalScoreSprite.Add(noScoreLabel);
                 }
 
             }
@@ -309,7 +309,7 @@ namespace Velvetra.Game.Engine.Unity.Plugin
             base.Draw();
         }
 
-        #region Met*dos auxiliares
+        #region Métodos auxiliares
         private void CheckImages()
         {
             //Todos os jogos devem ter headerImage.
@@ -321,7 +321,7 @@ namespace Velvetra.Game.Engine.Unity.Plugin
         }
         #endregion
 
-        #region Met*doso de apoio
+        #region Métodos de apoio
         /// <summary>
         /// Swaps the button textures so the active tab shows index 0, then toggles the two sprite
         /// sets.
@@ -419,15 +419,13 @@ namespace Velvetra.Game.Engine.Unity.Plugin
         private string ReadLocalScore(MemoryStream stream)
         {
             string currentScore = string.Empty;
-            Stream streamContent = stream;
-
-            if (streamContent != null)
+            if (stream != null)
             {
                 // Reads the whole buffer in one call; a MemoryStream built over a byte array
                 // returns all of it.
-                byte[] buffer = new byte[streamContent.Length];
-                streamContent.Position = 0;
-                streamContent.Read(buffer, 0, buffer.Length);
+                byte[] buffer = new byte[stream.Length];
+                stream.Position = 0;
+                stream.Read(buffer, 0, buffer.Length);
 
                 currentScore = Encoding.UTF8.GetString(buffer, 0, buffer.Length);
             }
