@@ -19,13 +19,12 @@ public class OptionsMenu : MonoBehaviour {
 		// canvas.
 		WindowRect = new Rect(640 - WindowRect.width, 400 - WindowRect.height, WindowRect.width, WindowRect.height);
 
-		_scaleX = (float) (Screen.width / 1280.0);
-		_scaleY = (float) (Screen.height / 800.0);
+		_scaleX = Screen.width / 1280.0f;
+		_scaleY = Screen.height / 800.0f;
 
 		if(PlayerPrefs.HasKey("Sound"))
 		{
-			string aux = PlayerPrefs.GetString("Sound");
-			if(aux.Equals("ON"))
+			if(PlayerPrefs.GetString("Sound").Equals("ON"))
 			{
 				if(audio != null)
 				{

@@ -13,7 +13,7 @@ public class SwitchScreenResolution : MonoBehaviour {
 	/// </summary>
 	public void Start () {
 		//Pegamos o aspecto atual.
-		float screenRatio = (float) Screen.height / (float) Screen.width;
+		float screenRatio = (float) Screen.height / Screen.width;
 		//Se for em fullscreen (iPad).
 		if (screenRatio == 0.75) {
 			Camera.main.aspect = 4f/3f;
@@ -24,7 +24,7 @@ public class SwitchScreenResolution : MonoBehaviour {
 
 	//Descobre o aspecto de tela.
 	public static Aspects GetAspect(){
-		float screenRatio = (float)Screen.height / (float)Screen.width;
+		float screenRatio = (float)Screen.height / Screen.width;
 		if (screenRatio == 0.75f)
 			//Se for iPad (4:3) retorna fullscreen
 			return Aspects.FullScreen;

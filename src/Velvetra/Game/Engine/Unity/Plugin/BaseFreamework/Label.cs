@@ -58,7 +58,7 @@ namespace Velvetra.Game.Engine.Unity.Plugin.BaseFreamework
         public static Color ConvertHexToDec(string hexColor)
         {
             var hexValue = hexColor.Trim().Split(new[] { '#' })[1].ToCharArray();
-            float r = 0, b = 0, g = 0;
+            float r = 0, g = 0, b = 0;
             string hex = string.Empty;
             // Digits are collected in pairs: indices 0-1, 2-3 and 4-5 each form one channel.
             // Example: "#FF8000" gives 255, 128 and 0.
@@ -72,19 +72,19 @@ namespace Velvetra.Game.Engine.Unity.Plugin.BaseFreamework
                 }
                 else if (i == 3)
                 {
-                    b = System.Convert.ToInt32(hex, 16);
+                    g = System.Convert.ToInt32(hex, 16);
                     hex = string.Empty;
                 }
                 else if (i == 5)
                 {
-                    g = System.Convert.ToInt32(hex, 16);
+                    b = System.Convert.ToInt32(hex, 16);
                     hex = string.Empty;
                 }
             }
 
             // Each channel is divided by 255 to fit Unity's 0 to 1 range, so 128 becomes about
             // 0.502.
-            return new Color(r / 255, b / 255, g / 255);
+            return new Color(r / 255, g / 255, b / 255);
         }
 
 

@@ -72,7 +72,7 @@ namespace Velvetra.Game.Engine.Unity.Plugin.BaseFreamework
         {
             GUIUtility.ScaleAroundPivot(_scale, Vector2.zero);
         }
-    }
 
         #endregion
+    }
 }

@@ -391,7 +391,7 @@ namespace Velvetra.Game.Engine.Unity.Plugin.BaseFreamework
         /// </summary>
         public bool CheckMouseHover(Vector2 mousePosition)
         {
-            return new Rect(Position.x, Position.y, Width, Height).Contains(mousePosition) ? true : false;
+            return new Rect(Position.x, Position.y, Width, Height).Contains(mousePosition);
         }
 
         private void RedefineTamanho()

@@ -78,8 +78,7 @@ namespace Velvetra.Game.SuperPenaty.Unity.Assets.Scripts.Velvetra.BaseFramework
                 // Dispose, below, because it comes from the request.
                 if (OnDownloadImageCompleted != null)
                 {
-                    var texture = downloader.texture;
-                    OnDownloadImageCompleted.Invoke(texture);
+                    OnDownloadImageCompleted.Invoke(downloader.texture);
                 }
             }
             else
@@ -94,7 +93,7 @@ namespace Velvetra.Game.SuperPenaty.Unity.Assets.Scripts.Velvetra.BaseFramework
 
         #endregion
 
-        #region privated fields
+        #region private fields
 
         private MonoBehaviour _monoBehavior;
         private WWW _downloader;
