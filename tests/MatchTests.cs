@@ -10,16 +10,16 @@ using Xunit;
 public class MatchTests
 {
     [Fact]
-    public void Job06_Shots_SaveCountsOnScoreboard()
+    public void Shots_SaveCountsOnScoreboard()
     {
         var play = new Play().Match().Run("hit Ball(Clone) Keeper");
         Assert.Equal("1", play.Get<UnityEngine.SpriteRenderer>("Dozen").sprite.name);
     }
 
-    // ---- one test per job ----
+    // ---- the match as it is played ----
 
     [Fact]
-    public void Job05_MatchStart_CameraDownTutorialCountdownCrowdMusic()
+    public void MatchStart_CameraDownTutorialCountdownCrowdMusic()
     {
         var play = new Play().Run("wait 2.1", "load GameScene");
         Assert.Equal("CameraDown", play.Get<Animator>("Main Camera").State);
@@ -41,7 +41,7 @@ public class MatchTests
     }
 
     [Fact]
-    public void Job06_Shots_GoalsFillSlotsWithAnimationAndThirdEndsMatch()
+    public void Shots_GoalsFillSlotsWithAnimationAndThirdEndsMatch()
     {
         var play = new Play().Match().Run("hit Ball(Clone) Net");
         Assert.Equal("PlacarAnimation", play.Get<Animator>("Placar").State);
@@ -60,7 +60,7 @@ public class MatchTests
     }
 
     [Fact]
-    public void Job06_Shots_ChickenGoalShowsChickenSprite()
+    public void Shots_ChickenGoalShowsChickenSprite()
     {
         var play = Fast(new Play(), 0.1f, 0f, 0.1f);
         for (int i = 0; i < 200 && play.Find("Chicken(Clone)") == null; i++) play.Run("wait 0.1");
@@ -70,14 +70,14 @@ public class MatchTests
     }
 
     [Fact]
-    public void Job06_Shots_NearMissPlaysUhh()
+    public void Shots_NearMissPlaysUhh()
     {
         var play = new Play().Match().Run("hit Ball(Clone) Uhh");
         Assert.True(play.Printed("[audio] Ball(Clone) plays uhh"));
     }
 
     [Fact]
-    public void Job07_KeeperByMouse_ClickDivesCursorDrawnShadowFollows()
+    public void KeeperByMouse_ClickDivesCursorDrawnShadowFollows()
     {
         var play = new Play().Match().Run("click 1100 300");
         Assert.Equal("JumpRight", play.Get<Animator>("Keeper").State);
@@ -92,7 +92,7 @@ public class MatchTests
     }
 
     [Fact]
-    public void Job08_KeeperByTouch_SwipeDives()
+    public void KeeperByTouch_SwipeDives()
     {
         var play = TouchMatch(new Play()).Run("wait 2.1");
         Assert.True(play.Find("Tutorial").activeSelf);
@@ -115,7 +115,7 @@ public class MatchTests
     }
 
     [Fact]
-    public void Job09_Pause_ButtonPausesDespausarResumes()
+    public void Pause_ButtonPausesDespausarResumes()
     {
         var play = new Play().Match();
         play.Press("pause_button");
@@ -129,7 +129,7 @@ public class MatchTests
     }
 
     [Fact]
-    public void Job10_GameOver_NewRecordKeptAndAskedToBeSent_PlayAgain()
+    public void GameOver_NewRecordKeptAndAskedToBeSent_PlayAgain()
     {
         var play = new Play().Match().Run("hit Ball(Clone) Keeper", "wait 10");
         play.GameOver();
@@ -143,13 +143,13 @@ public class MatchTests
     [Theory]
     [InlineData(1024, 768, 4f / 3f)]
     [InlineData(1280, 720, 16f / 10f)]
-    public void Job15_ScreenAspect_CameraFitsScreen(int width, int height, float aspect)
+    public void ScreenAspect_CameraFitsScreen(int width, int height, float aspect)
     {
         var play = new Play().Run($"screen {width} {height}", "wait 2.1", "load GameScene");
         Assert.Equal(aspect, play.Get<Camera>("Main Camera").aspect, 4);
     }
 
-    // ---- rules the jobs rest on ----
+    // ---- the rules under it ----
 
     [Fact]
     public void Shots_ChickenChanceGrowsPerBallAndResetsAfterChicken()

@@ -41,7 +41,7 @@ public class ScreenTests
         Engine.Drawn.Where(d => d.Kind == "Label").GroupBy(d => d.Rect.y).Select(g => string.Join(" ", g.Select(d => d.Text))).ToList();
 
     [Fact]
-    public void Job11_ScoreSubmission_AppendedToLocalFile_AndSentToRanking()
+    public void ScoreSubmission_AppendedToLocalFile_AndSentToRanking()
     {
         var play = Record(",5;").Run(Email, "wait 2.2");
         Assert.Equal(",5;,1;", Local(play));
@@ -50,7 +50,7 @@ public class ScreenTests
     }
 
     [Fact]
-    public void Job12_SignInPanel_FacebookAndEmail_DialogTurnsToCongratulations()
+    public void SignInPanel_FacebookAndEmail_DialogTurnsToCongratulations()
     {
         var facebook = Record();
         VelvetraLoginArgs raised = null;
@@ -135,7 +135,7 @@ public class ScreenTests
     }
 
     [Fact]
-    public void Job13_Ranking_GlobalAndLocalTabs_FilledTo10_CloseOrEscapeToMenu()
+    public void Ranking_GlobalAndLocalTabs_FilledTo10_CloseOrEscapeToMenu()
     {
         var play = new Play();
         ManagerHelper.VelvetraScore.SubmitScoreAsync(new SubmitScoreRequest { VelvetraID = "ana", Score = 30 });

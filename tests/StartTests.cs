@@ -24,7 +24,7 @@ public class StartTests
     }
 
     [Fact]
-    public void Job01_Splash_DrawnCentred_ThenMenuSceneAfterSplashTime()
+    public void Splash_DrawnCentred_ThenMenuSceneAfterSplashTime()
     {
         var play = new Play().Run("wait 1.9");
         Assert.Equal("Intro", Engine.SceneName);
@@ -34,7 +34,7 @@ public class StartTests
     }
 
     [Fact]
-    public void Job02_StartUp_LaunchCountedAndSaved_GuidKept_UsageReported()
+    public void StartUp_LaunchCountedAndSaved_GuidKept_UsageReported()
     {
         var first = new Play();
         var one = Config(first);
@@ -76,7 +76,7 @@ public class StartTests
     }
 
     [Fact]
-    public void Job03_PageHandOff_InitializeSignsInAndMovesOn_GeolocationSetsPosition()
+    public void PageHandOff_InitializeSignsInAndMovesOn_GeolocationSetsPosition()
     {
         var play = new Play().Run("wait 0.5", "send Velvetra Initialize device-7;key-7;token-7");
         Assert.Equal("MenuScene", Engine.SceneName);
@@ -96,7 +96,7 @@ public class StartTests
     const string Som = "click 640 364", Contato = "click 640 478", Site = "click 640 592", Voltar = "click 640 706";
 
     [Fact]
-    public void Job04_Options_SoundKeptInPrefs_LinksOpened_BackToMenu()
+    public void Options_SoundKeptInPrefs_LinksOpened_BackToMenu()
     {
         var first = Scene("Options").Run(Som);
         Assert.Equal("OFF", PlayerPrefs.GetString("Sound"));
@@ -122,7 +122,7 @@ public class StartTests
     }
 
     [Fact]
-    public void Job14_AdBanners_ThreeAdsFillFourSlots_ShowEveryAdDelay()
+    public void AdBanners_ThreeAdsFillFourSlots_ShowEveryAdDelay()
     {
         var play = Scene("GameScene").Run("wait 0.9");
         foreach (var slot in new[] { "Slot1", "Slot2", "Slot3", "Slot4" })
@@ -138,7 +138,7 @@ public class StartTests
     }
 
     [Fact]
-    public void Job16_Prototypes_BallToClick_Jumps_MessageBox()
+    public void Prototypes_BallToClick_Jumps_MessageBox()
     {
         var play = Scene("Prototypes").Run("click 1040 200");
         Assert.InRange(play.Find("ProtoBall(Clone)").transform.position.y, -3f, -2.5f); // leaves from below the background
@@ -172,7 +172,7 @@ public class StartTests
     }
 
     [Fact]
-    public void Job17_TypeDeclarations_SwipeUnionsAndDialogModes()
+    public void TypeDeclarations_SwipeUnionsAndDialogModes()
     {
         Assert.Equal(TKSwipeDirection.Left | TKSwipeDirection.Right, TKSwipeDirection.Horizontal);
         Assert.Equal(TKSwipeDirection.Up | TKSwipeDirection.Down, TKSwipeDirection.Vertical);
