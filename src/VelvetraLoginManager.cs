@@ -293,7 +293,7 @@ public class VelvetraLoginManager : MonoBehaviour
         Application.OpenURL(_evritroAuthManager.AuthenticationUrl);
     }
 
-    IEnumerator VelvetraIDAutentication()
+    IEnumerator VelvetraIDAuthentication()
     {
         yield return _evritroAuthManager.AuthenticationUrl != null;
         Application.OpenURL(_evritroAuthManager.AuthenticationUrl);
