@@ -107,7 +107,7 @@ public class ScreenTests
         var play = new Play();
         var auth = new EvritroAuthManager { PoolingTime = 0 };
         int answers = 0;
-        auth.OnEvritroAuthCompleted += sucess => answers++;
+        auth.OnEvritroAuthCompleted += success => answers++;
         for (int i = 0; i < 3; i++)
         {
             play.Run("wait 0.016");
